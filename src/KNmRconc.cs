@@ -46,9 +46,7 @@ namespace KNmRconcBD
             catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (Result == null) return System.DBNull.Value;
-                else return Result;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception ex)
             {
@@ -510,11 +508,7 @@ namespace KNmRconcBD
             catch (System.TimeoutException ex)
             {
                 InicializaServer();                
-                object[] DataInArray = (object[])pDataIN;
-                object[] DataOut;
-                int Result = com.EjecutarSQL(DataInArray, out DataOut, out pStError);
-                pDataOUT = DataOut;
-                return Result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
 
             catch (System.Exception ex)

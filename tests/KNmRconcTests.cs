@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KNmRconcBD;
@@ -65,6 +66,13 @@ public class KNmRconcTests : IDisposable
     {
         host.Close();
         host = AppServer.Program.Open(port);
+    }
+
+    // The next reply comes too late for the caller, while the server still runs the call
+    void ReplyTimeout()
+    {
+        object channel = typeof(KNmRconc).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+        ((IContextChannel)channel).OperationTimeout = TimeSpan.FromMilliseconds(100);
     }
 
     [Fact]
@@ -229,6 +237,25 @@ public class KNmRconcTests : IDisposable
         RestartServer();
         COMException refused = Assert.Throws<COMException>(() => Sql("SELECT 1"));
         Assert.Equal("A user is required to log in", refused.Message);
+    }
+
+    [Fact]
+    public void TimedOutReply_IsNotSentAgain()
+    {
+        Login("ana");
+        Sql("CREATE TABLE n(x)");
+        Sql("WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < 3000) INSERT INTO n SELECT x FROM c");
+        Sql("CREATE TABLE slow(a)");
+        Sql("CREATE TRIGGER slow_insert AFTER INSERT ON slow BEGIN SELECT sum(n.x + m.x) FROM n, n AS m; END");
+        object parameters = DBNull.Value;
+        object delta = server.AS_GetRecords("n", 1, out recsOut, 0, "SELECT x AS a FROM n", ref parameters, ref ownerData);
+        int errorCount;
+        ReplyTimeout();
+        Assert.Throws<COMException>(() => server.AS_ApplyUpdates("slow", delta, 0, out errorCount, ref ownerData));
+        ReplyTimeout();
+        Assert.Throws<COMException>(() => Sql("INSERT INTO slow VALUES (2)"));
+        Sql("SELECT a FROM slow");
+        Assert.Equal(2, Table(Out(0)).Rows.Count);
     }
 
     [Fact]
