@@ -262,6 +262,8 @@ namespace KNmRconcBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (this.com != null)
+                ((System.ServiceModel.ICommunicationObject)(this.com)).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRconcWCF>(valueA, valueB).Channel;
         }
 
