@@ -10,7 +10,7 @@ namespace KNmRconcBD
     [Guid("C34702F7-81F2-41B7-BD2A-FD656E34D272")]
     public interface IKNmRconc
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();

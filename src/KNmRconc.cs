@@ -18,8 +18,8 @@ namespace KNmRconcBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -249,7 +249,7 @@ namespace KNmRconcBD
 
         void InicializaServer() 
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -258,13 +258,13 @@ namespace KNmRconcBD
 
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (this.com != null)
                 ((System.ServiceModel.ICommunicationObject)(this.com)).Abort();
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRconcWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRconcWCF>(host, port).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
