@@ -423,8 +423,7 @@ namespace KNmRconcBD
             try
             {
                 object[] DataInArray = (object[])pDataIN;
-                int Result = com.GenerarRMT(DataInArray);
-                return Result;
+                return com.GenerarRMT(DataInArray);
             }
             catch (System.ServiceModel.FaultException ex)
             {
